@@ -1,0 +1,121 @@
+using System;
+using System.Net;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using QGWinClass.entity;
+using QGWinClass.utils;
+
+namespace QGWinClass.http
+{
+    public class QGRequestClient
+
+    {
+       
+        /// <summary>
+        /// 发送get请求
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="url"></param>
+        public static void getMethod<T>(Form form, String url, Action<T> successAction,Action<String, String> failureAction)
+        {
+            try
+            {
+                Task.Factory.StartNew(() =>
+                {
+                    Console.WriteLine("thisis getMethod thread=="+ System.Threading.Thread.CurrentThread.GetHashCode());
+                    url = url.Replace(" ", "");
+                    LogUtil.Log(LogType.HTTP_LOG, ":===:" + url);
+                    WebClient webClient = new WebClient();
+                    webClient.Headers.Add("Cookie", "PHPSESSID=" + new CookieWorker().GetCookieString(url) + ";");
+                    //App版本添加
+                    webClient.Headers.Add("version", getAppVersion());
+                    String streamReader1 = webClient.DownloadString(url);
+                    Boolean hasSecret = url.StartsWith(QGRequestConstant.GETMQTT) || url.StartsWith(QGRequestConstant.GET_EMAIL);
+                    String logData = hasSecret ? "[内容已隐藏]" : streamReader1;
+                    Console.WriteLine("thisis data==" + logData);
+                    LogUtil.Log(LogType.HTTP_LOG, ":===:" + logData);
+                    JObject dataJson = JsonConvert.DeserializeObject<JObject>(streamReader1);
+                    if (dataJson.ContainsKey("code"))
+                    {
+                        String code1 = dataJson.GetValue("code").ToString();
+                        if (code1.Equals("10000"))
+                        {
+                            //成功返回数据
+                            String dataStr;
+                            if (dataJson.ContainsKey("data"))
+                            {
+                                dataStr = dataJson.GetValue("data").ToString();
+                            }
+                            else
+                            {
+                                dataStr = JsonConvert.SerializeObject(new Object());
+                            }
+                            T data = JsonConvert.DeserializeObject<T>(dataStr);
+                            if (form != null)
+                            {
+                                form.Invoke(new Action(() => {
+                                    successAction.Invoke(data);
+                                }));
+                            }
+                            else
+                            {
+                                successAction.Invoke(data);
+                            }
+
+                        }
+                        else
+                        {
+                            //返回的数据不对
+                            if (form != null)
+                            {
+                                form.Invoke(new Action(() => {
+                                    failureAction.Invoke(code1, dataJson.GetValue("desc").ToString());
+                                }));
+                            }
+                            else
+                            {
+                                failureAction.Invoke(code1, dataJson.GetValue("desc").ToString());
+                            }
+
+                        }
+
+                    }
+                    else
+                    {
+                        //返回的数据不对
+                        if (form != null)
+                        {
+                            form.Invoke(new Action(() => {
+                                failureAction.Invoke("-10000", "接口请求错误！");
+                            }));
+                        }
+                        else
+                        {
+                            failureAction.Invoke("-10000", "接口请求错误！");
+                        }
+
+                    }
+                });
+
+                
+            }
+            catch (Exception e)
+            {
+                failureAction.Invoke("-10000", e.Message);
+                LogUtil.Log(LogType.HTTP_LOG, e.Message);
+            }
+
+
+
+        }
+        public static String getAppVersion()
+        {
+            String[] versionArray = Assembly.GetExecutingAssembly().GetName().Version.ToString().Split(new char[] {Convert.ToChar(".")});
+            return versionArray[0]+"."+ versionArray[1] + "." + versionArray[2];
+        }
+
+    }
+}
