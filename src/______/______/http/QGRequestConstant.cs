@@ -4,7 +4,7 @@ namespace QGWinClass.http
 {
     public class QGRequestConstant
     {
-        private static String DOMAIN = "https://api.classroom.example/";
+        private static String DOMAIN = Environment.GetEnvironmentVariable("QG_DOMAIN") ?? "https://api.classroom.example/";
         public static String GETMQTT = DOMAIN + "qgclient/getaccessidkey.php";
         //绑定窗口客户端
         public static String BIND_WIN_CLIENT = DOMAIN+"dualteachersys/winsys/api_bindwinclient.php";

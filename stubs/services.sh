@@ -1,0 +1,26 @@
+# Starts the stand-ins that the program talks to, on 127.0.0.1, with their output in $RUN_DIR:
+# the MQTT broker (mosquitto), the school's server (stubs/Server) and the mail sink (aiosmtpd).
+# Sourced by test.sh and start.sh; everything started here is stopped when that script exits.
+RUN_DIR="$PWD/run"
+mkdir -p "$RUN_DIR"
+pids=()
+trap 'kill "${pids[@]}" 2>/dev/null; wait 2>/dev/null' EXIT
+
+wait_port() {
+    for _ in $(seq 50); do
+        (echo > "/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0
+        sleep 0.2
+    done
+    echo "nothing listens on port $1" >&2
+    return 1
+}
+
+mosquitto -c stubs/mosquitto.conf > "$RUN_DIR/mosquitto.log" 2>&1 & pids+=($!)
+wait_port 1883
+(cd stubs/Server/bin/Debug/net48 && exec mono QGServerStandIn.exe) > "$RUN_DIR/server.log" 2>&1 & pids+=($!)
+/usr/bin/python3 -u -m aiosmtpd -n -l 127.0.0.1:2525 > "$RUN_DIR/smtp.log" 2>&1 & pids+=($!)
+wait_port 8080
+wait_port 2525
+
+# the program's settings: the server's domain, the proxy for its plain-http addresses, the mail server
+export QG_DOMAIN=http://127.0.0.1:8080/ http_proxy=http://127.0.0.1:8080/ SMTP_HOST=127.0.0.1 SMTP_PORT=2525

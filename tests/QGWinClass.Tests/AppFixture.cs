@@ -1,0 +1,116 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using QGWinClass;
+using QGWinClass.utils;
+using Xunit;
+
+namespace QGWinClass.Tests
+{
+    /// <summary>
+    /// Runs the program's window on its own thread, as Program.Main does, against the stand-ins that test.sh starts.
+    /// </summary>
+    public class AppFixture : IDisposable
+    {
+        public const String ClassroomId = "301";
+        public const String Student1Sn = "00A1B2C3";
+        public const String Student2Sn = "00A1B2C4";
+        public WebMain Window;
+
+        public AppFixture()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            if (Directory.Exists(LogUtil.LogPath))
+            {
+                Directory.Delete(LogUtil.LogPath, true);
+            }
+            ManualResetEventSlim loaded = new ManualResetEventSlim();
+            Thread ui = new Thread(() =>
+            {
+                // the page's missing script (Document is null here) throws on the window's thread: keep the loop running
+                Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+                Application.ThreadException += (sender, e) => Console.WriteLine("window thread: " + e.Exception.Message);
+                Window = new WebMain();
+                Window.Load += (sender, e) => loaded.Set();
+                Application.Run(Window);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(loaded.Wait(30000), "the window did not load");
+        }
+
+        public void Ui(Action action)
+        {
+            Window.Invoke(action);
+        }
+
+        public T Ui<T>(Func<T> func)
+        {
+            return (T)Window.Invoke(func);
+        }
+
+        public static void WaitFor(Func<Boolean> condition, String what, int milliseconds = 15000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.ElapsedMilliseconds < milliseconds, "timed out waiting for " + what);
+                Thread.Sleep(100);
+            }
+        }
+
+        // what the program wrote to one of its logs, and what a stand-in printed (test.sh's run folder)
+        public static String Log(LogType type)
+        {
+            String file = Path.Combine(LogUtil.LogPath, type + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
+            return File.Exists(file) ? ReadShared(file) : "";
+        }
+
+        public static String StandInOutput(String name)
+        {
+            return ReadShared(Path.Combine(Environment.GetEnvironmentVariable("QG_RUN_DIR"), name + ".log"));
+        }
+
+        private static String ReadShared(String file)
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        // a student's keypad press, sent to the base stand-in
+        public static void Press(int keyId, String sn, int mode, String answer)
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", Int32.Parse(Environment.GetEnvironmentVariable("SUNVOTE_KEYPAD_PORT") ?? "7070")))
+            {
+                byte[] line = Encoding.UTF8.GetBytes(keyId + " " + sn + " " + mode + " " + answer + "\n");
+                client.GetStream().Write(line, 0, line.Length);
+            }
+        }
+
+        // the teacher's classroom event, published on the broker
+        public static void Publish(String json)
+        {
+            Process pub = Process.Start(new ProcessStartInfo("mosquitto_pub", "-h 127.0.0.1 -q 1 -t shuangshitvmqtopic/" + ClassroomId + " -m '" + json + "'") { UseShellExecute = false });
+            pub.WaitForExit();
+            Assert.Equal(0, pub.ExitCode);
+        }
+
+        public void Dispose()
+        {
+            Ui(() => Application.ExitThread());
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
