@@ -83,7 +83,7 @@ namespace QGServerStandIn
                 lock (stateLock)
                 {
                     latestEvent = evt;
-                    if (evt["shijianid"] != null)
+                    if (evt["shijianid"] != null && ((String)evt["liveaction"] ?? "").StartsWith("event_start"))
                     {
                         eventsByShijian[(String)evt["shijianid"]] = evt;
                     }
@@ -109,6 +109,10 @@ namespace QGServerStandIn
                     NetworkStream stream = client.GetStream();
                     StreamReader reader = new StreamReader(stream, Encoding.ASCII);
                     String requestLine = reader.ReadLine();
+                    if (String.IsNullOrEmpty(requestLine))
+                    {
+                        return;
+                    }
                     while (!String.IsNullOrEmpty(reader.ReadLine()))
                     {
                     }

@@ -45,6 +45,68 @@ namespace QGWinClass.Tests
             Assert.True(loaded.Wait(30000), "the window did not load");
         }
 
+        // the base's type as it reports it; read again on a connect outside the classroom
+        public void UseBase(String type)
+        {
+            Environment.SetEnvironmentVariable("SUNVOTE_BASE_TYPE", type);
+            Ui(() => Window.connectSunVote());
+            WaitFor(() => SunVoteUtil.BaseType == type, "base type " + type);
+        }
+
+        // the page's calls on entering the classroom: bind the client, then finish binding the students
+        // on base "200" only keypads bound in this lesson count: they are pressed, then their names written
+        public void EnterClassroom(params String[] boundSns)
+        {
+            int connected = Count(LogType.MQTT_LOG, "连接MQTT 成功");
+            Ui(() => Window.startBindStudents("7", ClassroomId, "k1"));
+            WaitFor(() => Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected");
+            foreach (String sn in boundSns)
+            {
+                SeedBoundKeypad(sn, "学生" + sn);
+                Press(9, sn, 1, "1,3.0");
+                WaitFor(() => Log(LogType.SUNVOTE_LOG).Contains("DatiqiCallbackFunction===1,9," + sn), "the bound keypad");
+            }
+            Ui(() => Window.bindStudentsComplete(ClassroomId));
+            WaitFor(() => !Ui(() => Field<Boolean>("IsBindingStu")), "the students bound");
+        }
+
+        // the binding that the page's getStudentUidToBind makes on base "200" (the page is not here)
+        public void SeedBoundKeypad(String sn, String name)
+        {
+            Ui(() => Field<System.Collections.Hashtable>("SnStuMap")[sn] = new SunVoteItemDeviceInfo(1, 1, sn, name));
+        }
+
+        public T Field<T>(String name)
+        {
+            return (T)typeof(WebMain).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Window);
+        }
+
+        public static FormTipDialog TipDialog(String message)
+        {
+            return OpenForm<FormTipDialog>(f => f.Controls.OfType<Label>().Any(l => l.Text.Contains(message)));
+        }
+
+        public void Press(FormTipDialog dialog)
+        {
+            Ui(() => dialog.Controls.OfType<Button>().First().PerformClick());
+        }
+
+        public static T OpenForm<T>(Func<T, Boolean> match) where T : Form
+        {
+            T found = null;
+            WaitFor(() => (found = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && match(f))) != null, "a " + typeof(T).Name);
+            return found;
+        }
+
+        // the page's exitClassroom, and the names cleared from the keypads after it
+        public void LeaveClassroom()
+        {
+            Boolean base200 = SunVoteUtil.BaseType == "200";
+            int cleared = base200 ? Count(LogType.SDK_LOG, "SetBaseKeepOn 0") : Count(LogType.HTTP_LOG, "getclassroomstatus.php");
+            Ui(() => Window.exitClassroom());
+            WaitFor(() => (base200 ? Count(LogType.SDK_LOG, "SetBaseKeepOn 0") : Count(LogType.HTTP_LOG, "getclassroomstatus.php")) > cleared, "the bindings cleared");
+        }
+
         public void Ui(Action action)
         {
             Window.Invoke(action);
@@ -70,6 +132,17 @@ namespace QGWinClass.Tests
         {
             String file = Path.Combine(LogUtil.LogPath, type + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
             return File.Exists(file) ? ReadShared(file) : "";
+        }
+
+        public static int Count(LogType type, String text)
+        {
+            String log = Log(type);
+            int count = 0;
+            for (int at = log.IndexOf(text); at >= 0; at = log.IndexOf(text, at + 1))
+            {
+                count++;
+            }
+            return count;
         }
 
         public static String StandInOutput(String name)

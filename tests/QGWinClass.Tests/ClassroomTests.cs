@@ -1,0 +1,199 @@
+using System;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using QGWinClass.mqtt;
+using QGWinClass.utils;
+using uPLibrary.Networking.M2Mqtt;
+using Xunit;
+
+namespace QGWinClass.Tests
+{
+    [Collection("app")]
+    public class ClassroomTests : IDisposable
+    {
+        private readonly AppFixture app;
+
+        public ClassroomTests(AppFixture app)
+        {
+            this.app = app;
+        }
+
+        public void Dispose()
+        {
+            app.LeaveClassroom();
+        }
+
+        [Fact]
+        public void RollCallSignsInBoundKeypadsAndSpeaksTheResult()
+        {
+            app.UseBase("101");
+            app.EnterClassroom();
+            String start = "{\"liveaction\":\"event_startcallname\",\"classroomid\":301,\"kejianid\":\"k7\",\"shijianid\":\"s7\"}";
+            AppFixture.Publish(start);
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.DIANMING_TYPE, "roll call mode");
+
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "1");
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.HTTP_LOG).Contains("\"istop\":1"), "the first sign-in");
+            AppFixture.Press(2, AppFixture.Student2Sn, 1, "1");
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.HTTP_LOG).Contains("\"istop\":0"), "the last sign-in");
+            AppFixture.Press(3, "FFFF0001", 1, "1");
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.HTTP_LOG).Contains("\"code\":10001"), "the unknown keypad refused");
+            Assert.Contains("api_execdianming.php", AppFixture.Log(LogType.HTTP_LOG));
+            Assert.Contains("sn=" + AppFixture.Student2Sn, AppFixture.Log(LogType.HTTP_LOG));
+
+            AppFixture.Publish(start.Replace("startcallname", "endcallname"));
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.MP3_LOG).Contains(Uri.EscapeDataString("表扬张小明最先签到")), "the praise spoken");
+            Assert.Contains(Uri.EscapeDataString("本次点名2人签到，共2人"), AppFixture.Log(LogType.MP3_LOG));
+            Assert.Equal(MyVoteType.NORMAL, SunVoteUtil.MyType);
+
+            // the same event again is dropped
+            AppFixture.Publish(start);
+            Thread.Sleep(1500);
+            Assert.Equal(MyVoteType.NORMAL, SunVoteUtil.MyType);
+        }
+
+        private static String Event(String liveaction, String kejianid, String shijianid, String more = "")
+        {
+            return "{\"liveaction\":\"" + liveaction + "\",\"classroomid\":301,\"kejianid\":\"" + kejianid + "\",\"shijianid\":\"" + shijianid + "\"" + more + "}";
+        }
+
+        private static void WaitForHttp(String text, String what)
+        {
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.HTTP_LOG).Contains(text), what);
+        }
+
+        private static void WaitForSound(String path)
+        {
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.MP3_LOG).Contains("play==0==" + path), path);
+        }
+
+        [Fact]
+        public void QuestionPraisesTheFirstRightAnswer()
+        {
+            app.UseBase("101");
+            app.EnterClassroom();
+            AppFixture.Publish(Event("event_startsuitangtiwen", "k8", "s8", ",\"sjresultrule\":\"B\""));
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.TIWEN_TYPE, "question mode");
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "A");
+            WaitForHttp("\"islast\":0", "the first answer");
+            AppFixture.Press(2, AppFixture.Student2Sn, 1, "B");
+            WaitForHttp("\"islast\":1", "the last answer");
+            AppFixture.Publish(Event("event_endsuitangtiwen", "k8", "s8"));
+            WaitForSound("http://127.0.0.1:8080/tts.php?text=" + Uri.EscapeDataString("表扬李小红最先答对"));
+            JObject classInfo = JObject.Parse(app.Ui(() => app.Window.getClassInfoParams()));
+            Assert.Equal("k8", (String)classInfo["kejianid"]);
+            Assert.Equal("s8", (String)classInfo["shijianid"]);
+        }
+
+        [Fact]
+        public void RedPacketGoesOnceToEachStudentWithItsSounds()
+        {
+            app.UseBase("101");
+            app.EnterClassroom();
+            AppFixture.Publish(Event("event_starthongbao", "k9", "s9"));
+            WaitForSound("bgmfile/audio_red_packet_prepare.mp3");
+            app.Ui(() => app.Window.startHongbaoMstToKeyPad());
+            Assert.Equal(MyVoteType.HONGBAO_TYPE, SunVoteUtil.MyType);
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "1");
+            WaitForSound("bgmfile/audio_red_packet_get.mp3");
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "1");
+            WaitForHttp("\"isget\":1", "the second grab");
+            AppFixture.Publish(Event("event_endhongbao", "k9", "s9"));
+            WaitForSound("bgmfile/audio_red_packet_ranking.mp3");
+            Assert.Equal(1, AppFixture.Count(LogType.MP3_LOG, "audio_red_packet_get.mp3"));
+        }
+
+        [Fact]
+        public void ExamOnBase200CollectsEachAnswerAndSubmitsOn101()
+        {
+            app.UseBase("200");
+            app.EnterClassroom(AppFixture.Student1Sn);
+            AppFixture.Publish(Event("event_startexam", "k10", "s10", ",\"examtype\":1,\"needanswercount\":2"));
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.EXAM_TYPE, "exam mode");
+            AppFixture.Press(4, "00DDDDDD", 1, "1:A,3.0");
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "1:A,3.0");
+            WaitForHttp("\"answered\":1", "the first answer");
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "2:B,3.0");
+            AppFixture.Press(1, AppFixture.Student1Sn, 1, "101:,3.0");
+            WaitForHttp("\"isfinishpostexam\":1", "the submitted answers");
+            Assert.DoesNotContain("00DDDDDD", AppFixture.Log(LogType.HTTP_LOG));
+            AppFixture.Publish(Event("event_endexam", "k10", "s10", ",\"examtype\":1"));
+            WaitForSound("bgmfile/audio_bgm.wav");
+        }
+
+        [Fact]
+        public void GuardTeacherGameCountsEachStudentsAttacks()
+        {
+            app.UseBase("200");
+            app.EnterClassroom(AppFixture.Student1Sn, AppFixture.Student2Sn);
+            AppFixture.Publish(Event("event_startbwls", "k11", "s11", ",\"onceblood\":5,\"maxtimes\":2,\"mode\":1"));
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.GUARD_TEACHER_TYPE, "game mode");
+            app.Ui(() => app.Window.playGuardTeacherMusic(-1));
+            WaitForSound("bgmfile/audio_game_guard_teacher_start321.mp3");
+            for (int i = 0; i < 4; i++)
+            {
+                AppFixture.Press(1, AppFixture.Student1Sn, 1, "1,3.0");
+            }
+            AppFixture.Press(2, AppFixture.Student2Sn, 1, "1,3.0");
+            AppFixture.WaitFor(() => AppFixture.Count(LogType.SUNVOTE_LOG, "DatiqiCallbackFunction===1,2," + AppFixture.Student2Sn) == 1, "the attacks");
+            app.Ui(() => app.Window.playGuardTeacherAttackMusic(true));
+            WaitForSound("bgmfile/audio_game_guard_teacher_attacked.mp3");
+
+            JObject post = JObject.Parse(app.Ui(() => app.Window.getGuardTeacherPostData()));
+            Assert.Equal("k11", (String)post["kejianid"]);
+            double blood = 0;
+            foreach (JObject attacker in post["data"])
+            {
+                blood += (double)attacker["bloodnum"];
+            }
+            // 20 blood for two students: four attacks of 5 or 6 take it all
+            Assert.Equal(20, blood);
+            Assert.Equal(AppFixture.Student1Sn, (String)post["data"][0]["sn"]);
+        }
+
+        [Fact]
+        public void LeavingTheClassroomStopsItsEvents()
+        {
+            app.UseBase("101");
+            app.EnterClassroom();
+            AppFixture.Publish(Event("event_exitclassroom", "k12", "s12"));
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.MQTT_LOG).Contains(":event_exitclassroom"), "the exit event");
+            AppFixture.Publish(Event("event_startcallname", "k12", "s12"));
+            app.LeaveClassroom();
+            Assert.False(MqttConfig.IsMqttConnectedAndRunning);
+            Assert.Equal(MyVoteType.NORMAL, SunVoteUtil.MyType);
+            Assert.DoesNotContain("\"k12\",\"shijianid\":\"s12\"", AppFixture.Log(LogType.SUNVOTE_LOG));
+        }
+
+        [Fact]
+        public void LostMqttConnectionIsMadeAgain()
+        {
+            app.UseBase("101");
+            app.EnterClassroom();
+            int connected = AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功");
+            // another client with this client's id takes the broker's session over and drops ours
+            MqttClient other = new MqttClient("127.0.0.1");
+            other.Connect("GID_TMMSG@@@" + GetMacClientIdUtil.getClientId(), null, null, true, 30);
+            AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected again");
+            AppFixture.Publish(Event("event_startcallname", "k13", "s13"));
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.DIANMING_TYPE, "roll call mode");
+        }
+
+        [Fact]
+        public void ClassroomStatusIsPolledOverHttpWhileMqttIsDown()
+        {
+            app.UseBase("101");
+            app.EnterClassroom();
+            MqttThreadInstance.getInstance().destory();
+            AppFixture.Publish(Event("event_startsuitangtiwen", "k14", "s14"));
+            GetClassRoomMqttMsgUtil.getInstance().getMqttMsg();
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.TIWEN_TYPE, "the event over http");
+            Assert.Contains("from:HTTP", AppFixture.Log(LogType.MQTT_LOG).Replace("fromHTTP", "from:HTTP"));
+
+            GetClassRoomMqttMsgUtil.getInstance().stop();
+            AppFixture.Publish(Event("event_startcallname", "k14", "s15"));
+            Thread.Sleep(4000);
+            Assert.Equal(MyVoteType.TIWEN_TYPE, SunVoteUtil.MyType);
+        }
+    }
+}
