@@ -170,6 +170,7 @@ namespace QGWinClass.utils
                         {
                             heardKeypads.Add(press[1]);
                         }
+                        Log("Key " + line);
                         if (!connected || voteMode < 0)
                         {
                             continue;

@@ -195,5 +195,26 @@ namespace QGWinClass.Tests
             Thread.Sleep(4000);
             Assert.Equal(MyVoteType.TIWEN_TYPE, SunVoteUtil.MyType);
         }
+
+        [Fact]
+        public void KeypadNameWritesAreRetriedUntilTheKeypadAnswers()
+        {
+            app.UseBase("200");
+            int connected = AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功");
+            app.Ui(() => app.Window.startBindStudents("7", AppFixture.ClassroomId, "k15"));
+            AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected");
+            app.SeedBoundKeypad("00EEEEEE", "王小刚");
+            app.Ui(() => app.Window.bindStudentsComplete(AppFixture.ClassroomId));
+
+            // a keypad that is not lit answers FAIL: three quiet retries, then the dialog
+            FormTipDialog dialog = AppFixture.TipDialog("请确保您的答题器处于点亮状态");
+            Assert.Equal(4, AppFixture.Count(LogType.SDK_LOG, "WriteKeypadParam sn=00EEEEEE mode=35 value=王小刚"));
+            Assert.True(app.Ui(() => app.Field<bool>("IsBindingStu")));
+            AppFixture.Press(3, "00EEEEEE", 1, "1,3.0");
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.SDK_LOG).Contains("Key 3 00EEEEEE"), "the keypad lit");
+            app.Press(dialog);
+            AppFixture.WaitFor(() => !app.Ui(() => app.Field<bool>("IsBindingStu")), "the students bound");
+            Assert.Equal(5, AppFixture.Count(LogType.SDK_LOG, "WriteKeypadParam sn=00EEEEEE mode=35 value=王小刚"));
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading;
 using QGWinClass.utils;
 using Xunit;
 
@@ -23,11 +24,9 @@ namespace QGWinClass.Tests
             app.Ui(() => app.Window.stopZtDatiqiCheck());
             Assert.Equal(MyVoteType.NORMAL, SunVoteUtil.MyType);
             AppFixture.Press(6, "00C0FFEF", 1, "1,3.0");
-            app.Ui(() => app.Window.startZtDatiqiCheck());
-            AppFixture.Press(7, "00C0FFF0", 1, "1,3.0");
-            AppFixture.WaitFor(() => AppFixture.Log(LogType.SUNVOTE_LOG).Contains("00C0FFF0"), "the press after the restart");
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.SDK_LOG).Contains("Key 6 00C0FFEF"), "the base to hear the press");
+            Thread.Sleep(200);
             Assert.DoesNotContain("00C0FFEF", AppFixture.Log(LogType.SUNVOTE_LOG));
-            app.Ui(() => app.Window.stopZtDatiqiCheck());
         }
 
         [Fact]
