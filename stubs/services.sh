@@ -4,7 +4,8 @@
 RUN_DIR="$PWD/run"
 mkdir -p "$RUN_DIR"
 pids=()
-trap 'kill "${pids[@]}" 2>/dev/null; wait 2>/dev/null' EXIT
+# (the tests restart the broker: the one they start is stopped here too)
+trap 'kill "${pids[@]}" 2>/dev/null; pkill -f "mosquitto -c .*stubs/mosquitto.conf"; wait 2>/dev/null' EXIT
 
 wait_port() {
     for _ in $(seq 50); do

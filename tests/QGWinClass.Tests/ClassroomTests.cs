@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using QGWinClass.mqtt;
@@ -166,14 +168,17 @@ namespace QGWinClass.Tests
         }
 
         [Fact]
-        public void LostMqttConnectionIsMadeAgain()
+        public void MqttConnectsAgainAfterTheBrokerRestarts()
         {
             app.UseBase("101");
             app.EnterClassroom();
             int connected = AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功");
-            // another client with this client's id takes the broker's session over and drops ours
-            MqttClient other = new MqttClient("127.0.0.1");
-            other.Connect("GID_TMMSG@@@" + GetMacClientIdUtil.getClientId(), null, null, true, 30);
+            Process.Start("pkill", "-f \"mosquitto -c .*stubs/mosquitto.conf\"").WaitForExit();
+            AppFixture.WaitFor(() => !MqttConfig.IsMqttConnectedAndRunning, "MQTT down");
+            // the reconnect on the closed connection fails, then the 5 s loop tries again
+            AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 失败") >= 2, "the retries");
+            String conf = Path.Combine(Environment.GetEnvironmentVariable("QG_RUN_DIR"), "..", "stubs", "mosquitto.conf");
+            Process.Start("sh", "-c 'mosquitto -c " + conf + " > /dev/null 2>&1 &'").WaitForExit();
             AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected again");
             AppFixture.Publish(Event("event_startcallname", "k13", "s13"));
             AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.DIANMING_TYPE, "roll call mode");
