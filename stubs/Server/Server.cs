@@ -208,7 +208,11 @@ namespace QGServerStandIn
 
         private static JObject BindStudent(Dictionary<String, String> q)
         {
-            if (q["action"] != "bindstudent" || FindStudent(q["studentuid"]) == null)
+            if (q["action"] != "bindstudent")
+            {
+                return Fail(10003, "unknown action " + q["action"]);
+            }
+            if (FindStudent(q["studentuid"]) == null)
             {
                 return Fail(10002, "student not in this class");
             }

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Win32;
 using QGWinClass.utils;
 using Xunit;
 
@@ -23,6 +26,10 @@ namespace QGWinClass.Tests
             String sdk = AppFixture.Log(LogType.SDK_LOG);
             Assert.Contains("WriteHDParam mode=34 value=1", sdk);
             Assert.Contains("WriteHDParam mode=19 value=0,2,0,0,0", sdk);
+            using (RegistryKey emulation = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION"))
+            {
+                Assert.Equal(11001, emulation.GetValue(Path.GetFileName(Application.ExecutablePath)));
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
-using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
 using Microsoft.Win32;
 
 namespace QGWinClass.utils
@@ -11,7 +12,7 @@ namespace QGWinClass.utils
         /// </summary>
         public static void SetWebBrowserFeatures(int ieVersion)
         {
-            String exeName = Process.GetCurrentProcess().MainModule.ModuleName;
+            String exeName = Path.GetFileName(Application.ExecutablePath);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION"))
             {
                 key.SetValue(exeName, ieVersion * 1000 + 1, RegistryValueKind.DWord);
