@@ -7,4 +7,4 @@ cd "$(dirname "$0")"
 ./build.sh
 source stubs/services.sh
 cd src/bin/Debug/net48
-if [ -n "$DISPLAY" ]; then mono QGWinClass.exe; else xvfb-run -a -s "-screen 0 1280x800x24" sh -c "openbox & mono QGWinClass.exe"; fi
+if [ -n "$DISPLAY" ]; then mono QGWinClass.exe; else xvfb-run -a -s "-screen 0 1280x800x24" sh -c 'openbox & mono QGWinClass.exe; kill $!'; fi
