@@ -15,8 +15,16 @@ namespace QGWinClass.Tests
             this.app = app;
             // a normal window on top, as WebMain_Load leaves it (the window manager keeps no other state apart)
             app.Ui(() => app.Window.TopMost = true);
-            app.Ui(() => app.Window.WindowState = FormWindowState.Normal);
-            WaitForState(FormWindowState.Normal);
+            int polls = 0;
+            // the window manager may still be busy with the last change: ask again now and then
+            AppFixture.WaitFor(() => app.Ui(() =>
+            {
+                if (polls++ % 10 == 0)
+                {
+                    app.Window.WindowState = FormWindowState.Normal;
+                }
+                return app.Window.WindowState == FormWindowState.Normal;
+            }), "a normal window");
         }
 
         private void WaitForState(FormWindowState state)
