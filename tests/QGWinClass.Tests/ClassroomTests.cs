@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using QGWinClass.entity;
 using QGWinClass.mqtt;
 using QGWinClass.utils;
 using uPLibrary.Networking.M2Mqtt;
@@ -136,8 +137,10 @@ namespace QGWinClass.Tests
             {
                 AppFixture.Press(1, AppFixture.Student1Sn, 1, "1,3.0");
             }
+            AppFixture.WaitFor(() => app.Ui(() => app.Field<GuardTeacherDataEntity>("guardTeacherData").MonsterHasBlood) == 0, "the monster beaten");
+            int late = AppFixture.Count(LogType.SUNVOTE_LOG, "DatiqiCallbackFunction===1,2," + AppFixture.Student2Sn);
             AppFixture.Press(2, AppFixture.Student2Sn, 1, "1,3.0");
-            AppFixture.WaitFor(() => AppFixture.Count(LogType.SUNVOTE_LOG, "DatiqiCallbackFunction===1,2," + AppFixture.Student2Sn) == 1, "the attacks");
+            AppFixture.WaitFor(() => AppFixture.Count(LogType.SUNVOTE_LOG, "DatiqiCallbackFunction===1,2," + AppFixture.Student2Sn) > late, "the attack too late");
             app.Ui(() => app.Window.playGuardTeacherAttackMusic(true));
             WaitForSound("bgmfile/audio_game_guard_teacher_attacked.mp3");
 
@@ -148,7 +151,7 @@ namespace QGWinClass.Tests
             {
                 blood += (double)attacker["bloodnum"];
             }
-            // 20 blood for two students: four attacks of 5 or 6 take it all
+            // 20 blood for two students: four attacks of 5 or 6 take it all, the late one none
             Assert.Equal(20, blood);
             Assert.Equal(AppFixture.Student1Sn, (String)post["data"][0]["sn"]);
         }

@@ -30,15 +30,15 @@ namespace QGWinClass.Tests
         public void EventResultAudioPlaysInOrderOnlyWhenAskedFor()
         {
             EventResultEntity result = new EventResultEntity();
-            result.Actionresultaudio = new List<string> { "bgmfile/audio_sign_in.mp3", "bgmfile/audio_bgm.wav" };
-            result.Praiseaudio = new List<string> { "bgmfile/audio_post_answer.wav" };
+            result.Actionresultaudio = new List<string> { "bgmfile/audio_game_guard_teacher_success.wav", "bgmfile/audio_game_guard_teacher_fail.wav" };
+            result.Praiseaudio = new List<string> { "bgmfile/audio_dianmingkaishi.wav" };
             result.Actionresultusetts = 1;
             new EventVoice().execEventPraiseVoice(result);
             new EventVoice().execEventResultVoice(result);
-            AppFixture.WaitFor(() => AppFixture.Log(LogType.MP3_LOG).Contains("play==0==bgmfile/audio_bgm.wav"), "the second sound");
+            AppFixture.WaitFor(() => AppFixture.Log(LogType.MP3_LOG).Contains("play==0==bgmfile/audio_game_guard_teacher_fail.wav"), "the second sound");
             string log = AppFixture.Log(LogType.MP3_LOG);
-            Assert.True(log.LastIndexOf("play==0==bgmfile/audio_sign_in.mp3") < log.LastIndexOf("play==0==bgmfile/audio_bgm.wav"));
-            Assert.DoesNotContain("audio_post_answer.wav", log);
+            Assert.True(log.IndexOf("play==0==bgmfile/audio_game_guard_teacher_success.wav") < log.IndexOf("play==0==bgmfile/audio_game_guard_teacher_fail.wav"));
+            Assert.DoesNotContain("audio_dianmingkaishi.wav", log);
         }
     }
 }

@@ -15,16 +15,23 @@ namespace QGWinClass.Tests
             this.app = app;
             // a normal window on top, as WebMain_Load leaves it (the window manager keeps no other state apart)
             app.Ui(() => app.Window.TopMost = true);
+            Settle(() => app.Window.WindowState = FormWindowState.Normal, () => app.Window.WindowState == FormWindowState.Normal, "a normal window");
+        }
+
+        // the window manager may still be busy with earlier changes: ask again until it holds for a second
+        private void Settle(System.Action ask, System.Func<bool> done, string what)
+        {
             int polls = 0;
-            // the window manager may still be busy with the last change: ask again now and then
+            int held = 0;
             AppFixture.WaitFor(() => app.Ui(() =>
             {
-                if (polls++ % 10 == 0)
+                held = done() ? held + 1 : 0;
+                if (held == 0 && polls++ % 10 == 0)
                 {
-                    app.Window.WindowState = FormWindowState.Normal;
+                    ask();
                 }
-                return app.Window.WindowState == FormWindowState.Normal;
-            }), "a normal window");
+                return held >= 10;
+            }), what, 30000);
         }
 
         private void WaitForState(FormWindowState state)
@@ -32,9 +39,23 @@ namespace QGWinClass.Tests
             AppFixture.WaitFor(() => app.Ui(() => app.Window.WindowState) == state, "the window " + state);
         }
 
-        [Fact]
-        public void MinimisedWindowFloatsAndTheFloatBringsItBack()
+        private void MoveCursor(Point point)
         {
+            app.Ui(() => Cursor.Position = point);
+            AppFixture.WaitFor(() => app.Ui(() => Cursor.Position) == point, "the cursor at " + point);
+        }
+
+        [Fact]
+        public void WindowCallsDragMaximiseAndFloatTheWindow()
+        {
+            Settle(() => app.Window.Location = new Point(100, 100), () => app.Window.Location == new Point(100, 100), "the window moved");
+            MoveCursor(new Point(150, 120));
+            app.Ui(() => app.Window.DragStart());
+            MoveCursor(new Point(210, 160));
+            app.Ui(() => app.Window.Drag());
+            app.Ui(() => app.Window.DragEnd());
+            AppFixture.WaitFor(() => app.Ui(() => app.Window.Location) == new Point(160, 140), "the window dragged");
+
             app.Ui(() => app.Window.maxWindow());
             WaitForState(FormWindowState.Maximized);
             app.Ui(() => app.Window.maxWindow());
@@ -45,19 +66,6 @@ namespace QGWinClass.Tests
             app.Ui(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(floatForm, new object[] { System.EventArgs.Empty }));
             WaitForState(FormWindowState.Maximized);
             AppFixture.WaitFor(() => !app.Ui(() => floatForm.Visible), "the float hidden");
-        }
-
-        [Fact]
-        public void DragMovesTheWindowWithTheCursor()
-        {
-            app.Ui(() => app.Window.Location = new Point(100, 100));
-            AppFixture.WaitFor(() => app.Ui(() => app.Window.Location) == new Point(100, 100), "the window moved");
-            app.Ui(() => Cursor.Position = new Point(150, 120));
-            app.Ui(() => app.Window.DragStart());
-            app.Ui(() => Cursor.Position = new Point(210, 160));
-            app.Ui(() => app.Window.Drag());
-            app.Ui(() => app.Window.DragEnd());
-            AppFixture.WaitFor(() => app.Ui(() => app.Window.Location) == new Point(160, 140), "the window dragged");
         }
     }
 }
