@@ -2,7 +2,13 @@
 # Builds everything and runs the tests against the stand-ins, under Xvfb.
 set -e -o pipefail
 cd "$(dirname "$0")"
-./build.sh
+# the tests run in a network of their own: loopback and one link, qgnet0, that a test takes down
+if [ -z "$QG_TEST_NETWORK" ]; then ./build.sh; QG_TEST_NETWORK=1 exec unshare -nm "$0" "$@"; fi
+mount -t sysfs sysfs /sys
+ip link set lo up
+ip link add qgnet0 type veth peer name qgnet1
+ip link set qgnet0 up
+ip link set qgnet1 up
 source stubs/services.sh
 export SUNVOTE_KEYPAD_PORT=7071 QG_RUN_DIR="$RUN_DIR"
 runner=$(find "$(dotnet nuget locals global-packages -l | sed "s/^[^:]*: //")/xunit.runner.console/2.9.3" -name xunit.console.exe -path '*net48*' | head -1)

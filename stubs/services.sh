@@ -23,5 +23,6 @@ wait_port 1883
 wait_port 8080
 wait_port 2525
 
-# the program's settings: the server's domain, the proxy for its plain-http addresses, the mail server
+# the program's settings: the server's domain, the proxy for its plain-http addresses, the mail server, the sound card
 export QG_DOMAIN=http://127.0.0.1:8080/ http_proxy=http://127.0.0.1:8080/ SMTP_HOST=127.0.0.1 SMTP_PORT=2525
+export ALSA_CONFIG_PATH="$PWD/stubs/asound.conf"

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's SunVoteDll (the SunVote base station SDK). The USB base station and the
 // students' answer keypads are a device that is not here, so this plain stand-in plays the base:
-// - Connect reports "1" through the connect callback, or "2" when SUNVOTE_NO_BASE=1 (no base attached);
+// - Connect returns at once; as a real base does once its USB handshake is done, about a second later it
+//   reports "1" through the connect callback on the worker thread, or "2" when SUNVOTE_NO_BASE=1 (no base attached);
 // - keypad presses come from this machine: it listens on 127.0.0.1:SUNVOTE_KEYPAD_PORT (default 7070),
 //   each text line "<keyId> <keySN> <mode> <answer>" is one press, delivered on a worker thread while a vote runs;
 // - ReadHDParam answers mode 33 with the base type (SUNVOTE_BASE_TYPE, default "200"), other modes from its state;
@@ -62,7 +63,11 @@ namespace QGWinClass.utils
                 new Thread(ListenKeypads) { IsBackground = true }.Start();
             }
             String info = connected ? "1" : "2";
-            Deliver(() => connectCallback?.Invoke(BASE_ID, 1, info));
+            Deliver(() =>
+            {
+                Thread.Sleep(1000);
+                connectCallback?.Invoke(BASE_ID, 1, info);
+            });
             return connected ? 1 : 0;
         }
 

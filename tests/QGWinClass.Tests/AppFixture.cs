@@ -176,6 +176,29 @@ namespace QGWinClass.Tests
             Assert.Equal(0, pub.ExitCode);
         }
 
+        // the broker that test.sh started, stopped and started again
+        public static void StopBroker()
+        {
+            Run("pkill", "-f \"mosquitto -c .*stubs/mosquitto.conf\"");
+        }
+
+        public static void StartBroker()
+        {
+            String conf = Path.Combine(Environment.GetEnvironmentVariable("QG_RUN_DIR"), "..", "stubs", "mosquitto.conf");
+            Run("sh", "-c 'mosquitto -c " + conf + " > /dev/null 2>&1 &'");
+        }
+
+        // test.sh's link qgnet0, the tests' only network besides loopback: "up" or "down"
+        public static void SetLink(String state)
+        {
+            Run("ip", "link set qgnet0 " + state);
+        }
+
+        private static void Run(String command, String arguments)
+        {
+            Process.Start(new ProcessStartInfo(command, arguments) { UseShellExecute = false }).WaitForExit();
+        }
+
         public void Dispose()
         {
             Ui(() => Application.ExitThread());

@@ -1,6 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
+using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using QGWinClass.entity;
@@ -176,32 +175,42 @@ namespace QGWinClass.Tests
             app.UseBase("101");
             app.EnterClassroom();
             int connected = AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功");
-            Process.Start("pkill", "-f \"mosquitto -c .*stubs/mosquitto.conf\"").WaitForExit();
+            AppFixture.StopBroker();
             AppFixture.WaitFor(() => !MqttConfig.IsMqttConnectedAndRunning, "MQTT down");
             // the reconnect on the closed connection fails, then the 5 s loop tries again
             AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 失败") >= 2, "the retries");
-            String conf = Path.Combine(Environment.GetEnvironmentVariable("QG_RUN_DIR"), "..", "stubs", "mosquitto.conf");
-            Process.Start("sh", "-c 'mosquitto -c " + conf + " > /dev/null 2>&1 &'").WaitForExit();
+            AppFixture.StartBroker();
             AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected again");
             AppFixture.Publish(Event("event_startcallname", "k13", "s13"));
             AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.DIANMING_TYPE, "roll call mode");
         }
 
         [Fact]
-        public void ClassroomStatusIsPolledOverHttpWhileMqttIsDown()
+        public void WithoutNetworkALostBrokerShowsTheTipAndPollsOverHttpUntilMqttIsBack()
         {
             app.UseBase("101");
-            app.EnterClassroom();
-            MqttThreadInstance.getInstance().destory();
+            // the teacher's event reaches the server before this client is in the classroom
             AppFixture.Publish(Event("event_startsuitangtiwen", "k14", "s14"));
-            GetClassRoomMqttMsgUtil.getInstance().getMqttMsg();
-            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.TIWEN_TYPE, "the event over http");
-            Assert.Contains("from:HTTP", AppFixture.Log(LogType.MQTT_LOG).Replace("fromHTTP", "from:HTTP"));
-
-            GetClassRoomMqttMsgUtil.getInstance().stop();
-            AppFixture.Publish(Event("event_startcallname", "k14", "s15"));
-            Thread.Sleep(4000);
-            Assert.Equal(MyVoteType.TIWEN_TYPE, SunVoteUtil.MyType);
+            AppFixture.WaitFor(() => AppFixture.StandInOutput("server").Contains("\"s14\""), "the server's event");
+            app.EnterClassroom();
+            int connected = AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功");
+            FormTipDialog tip;
+            AppFixture.SetLink("down");
+            try
+            {
+                AppFixture.StopBroker();
+                tip = AppFixture.TipDialog("MQTT连接异常，已断开连接！");
+                AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.TIWEN_TYPE, "the event over http");
+                Assert.Contains("fromHTTP", AppFixture.Log(LogType.MQTT_LOG));
+            }
+            finally
+            {
+                AppFixture.SetLink("up");
+                AppFixture.StartBroker();
+            }
+            AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected again");
+            AppFixture.WaitFor(() => !app.Ui(() => tip.Visible), "the tip hidden");
+            Assert.False((Boolean)typeof(GetClassRoomMqttMsgUtil).GetField("running", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GetClassRoomMqttMsgUtil.getInstance()));
         }
 
         [Fact]
