@@ -3,7 +3,7 @@
 set -e -o pipefail
 cd "$(dirname "$0")"
 # the tests run in a network of their own: loopback and one link, qgnet0, that a test takes down
-if [ -z "$QG_TEST_NETWORK" ]; then ./build.sh; QG_TEST_NETWORK=1 exec unshare -nm "$0" "$@"; fi
+if [ -z "$QG_TEST_NETWORK" ]; then ./build.sh; QG_TEST_NETWORK=1 exec unshare -nm bash "$PWD/test.sh" "$@"; fi
 mount -t sysfs sysfs /sys
 ip link set lo up
 ip link add qgnet0 type veth peer name qgnet1
