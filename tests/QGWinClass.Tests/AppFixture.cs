@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -185,7 +186,29 @@ namespace QGWinClass.Tests
         public static void StartBroker()
         {
             String conf = Path.Combine(Environment.GetEnvironmentVariable("QG_RUN_DIR"), "..", "stubs", "mosquitto.conf");
+            int following = Following();
             Run("sh", "-c 'mosquitto -c " + conf + " > /dev/null 2>&1 &'");
+            WaitFor(() => Following() > following, "the server following the broker again");
+        }
+
+        private static int Following()
+        {
+            return StandInOutput("server").Split(new String[] { "following shuangshitvmqtopic/" }, StringSplitOptions.None).Length;
+        }
+
+        // the school's server out of reach while the action runs: its addresses go through a proxy that nothing answers
+        public static void ServerOutOfReach(Action action)
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
         }
 
         // test.sh's link qgnet0, the tests' only network besides loopback: "up" or "down"

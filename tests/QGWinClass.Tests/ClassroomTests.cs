@@ -76,6 +76,13 @@ namespace QGWinClass.Tests
             app.EnterClassroom();
             AppFixture.Publish(Event("event_startsuitangtiwen", "k8", "s8", ",\"sjresultrule\":\"B\""));
             AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.TIWEN_TYPE, "question mode");
+            // the server out of reach: the answer is posted three times in all
+            int posts = AppFixture.Count(LogType.HTTP_LOG, "api_exectiwen.php");
+            AppFixture.ServerOutOfReach(() =>
+            {
+                AppFixture.Press(1, AppFixture.Student1Sn, 1, "C");
+                AppFixture.WaitFor(() => AppFixture.Count(LogType.HTTP_LOG, "api_exectiwen.php") == posts + 3, "the answer posted again");
+            });
             AppFixture.Press(1, AppFixture.Student1Sn, 1, "A");
             WaitForHttp("\"islast\":0", "the first answer");
             AppFixture.Press(2, AppFixture.Student2Sn, 1, "B");
@@ -183,6 +190,15 @@ namespace QGWinClass.Tests
             AppFixture.WaitFor(() => AppFixture.Count(LogType.MQTT_LOG, "连接MQTT 成功") > connected, "MQTT connected again");
             AppFixture.Publish(Event("event_startcallname", "k13", "s13"));
             AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.DIANMING_TYPE, "roll call mode");
+
+            // a classroom left while the broker is down: the next one's events arrive
+            AppFixture.StopBroker();
+            AppFixture.WaitFor(() => !MqttConfig.IsMqttConnectedAndRunning, "MQTT down again");
+            app.LeaveClassroom();
+            AppFixture.StartBroker();
+            app.EnterClassroom();
+            AppFixture.Publish(Event("event_startcallname", "k16", "s16"));
+            AppFixture.WaitFor(() => SunVoteUtil.MyType == MyVoteType.DIANMING_TYPE, "roll call mode in the next classroom");
         }
 
         [Fact]

@@ -61,6 +61,9 @@ namespace QGWinClass.Tests
             Exception pageMissing = Record.Exception(() => app.Ui(() => app.Window.startEvnCheck()));
             Assert.IsType<NullReferenceException>(pageMissing.GetBaseException());
             AppFixture.WaitFor(() => AppFixture.StandInOutput("server").Contains("GET http://api.dualclass.example/dualteachersys/winsys/checknetconnect.php"), "the network check");
+            // the server out of reach: the check still ends at the page's result
+            AppFixture.ServerOutOfReach(() => pageMissing = Record.Exception(() => app.Ui(() => app.Window.startEvnCheck())));
+            Assert.IsType<NullReferenceException>(pageMissing.GetBaseException());
         }
     }
 }

@@ -760,12 +760,20 @@ namespace QGWinClass
         private void checkNetWorkStatus()
         {
             string[] param;
-            if (new WebClient().DownloadString("http://api.dualclass.example/dualteachersys/winsys/checknetconnect.php") == "200")
+            try
             {
-                param = new string[] { "1" };
+                if (new WebClient().DownloadString("http://api.dualclass.example/dualteachersys/winsys/checknetconnect.php") == "200")
+                {
+                    param = new string[] { "1" };
+                }
+                else
+                {
+                    param = new string[] { "0" };
+                }
             }
-            else
+            catch (WebException)
             {
+                //网络断开或服务器无法访问
                 param = new string[] { "0" };
             }
             webBrowser1.Document.InvokeScript("evnNetConnectResult", param);

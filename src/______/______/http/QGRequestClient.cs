@@ -98,7 +98,22 @@ namespace QGWinClass.http
                         }
 
                     }
-                });
+                }).ContinueWith(task =>
+                {
+                    //后台请求或回调出错
+                    String message = task.Exception.GetBaseException().Message;
+                    LogUtil.Log(LogType.HTTP_LOG, message);
+                    if (form != null)
+                    {
+                        form.Invoke(new Action(() => {
+                            failureAction.Invoke("-10000", message);
+                        }));
+                    }
+                    else
+                    {
+                        failureAction.Invoke("-10000", message);
+                    }
+                }, TaskContinuationOptions.OnlyOnFaulted);
 
                 
             }

@@ -48,6 +48,12 @@ namespace QGWinClass.mqtt
                     }
                     mqttclient.Disconnect();
                 }
+                else
+                {
+                    //未连接时不会触发ConnectionClosed，在此丢弃客户端，下次Connect重新创建
+                    mqttclient.ConnectionClosed -= mqttConnectLose;
+                    mqttclient = null;
+                }
             }
         }
         public Boolean Connect()

@@ -9,7 +9,7 @@ namespace QGWinClass.utils
     {
         /// <summary>
         /// 把日志文件作为附件发送邮件，发送完成后调用callback
-        /// SMTP服务器：SMTP_HOST、SMTP_PORT，默认为发件人邮箱域名的smtp服务器
+        /// SMTP服务器：SMTP_HOST、SMTP_PORT，默认为发件人邮箱域名的smtp服务器，以STARTTLS加密
         /// </summary>
         public static void SendMailUseZj(String content, SendCompletedEventHandler callback, String send, String receive, String password)
         {
@@ -24,6 +24,7 @@ namespace QGWinClass.utils
                 }
             }
             SmtpClient client = new SmtpClient(host, port);
+            client.EnableSsl = true;
             client.Credentials = new NetworkCredential(send, password);
             client.SendCompleted += callback;
             client.SendCompleted += delegate (object sender, System.ComponentModel.AsyncCompletedEventArgs e)
