@@ -279,7 +279,7 @@ namespace QGWinClass
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("edd" + e.Message.ToString());
+                    Console.WriteLine("edd" + e.Message);
                     throw;
                 }
 
@@ -548,7 +548,7 @@ namespace QGWinClass
             webBrowser1.Document.InvokeScript("startGame", new object[]
             {
                 guardTeacherData.MonsterHasBlood,msgEntity.Onceblood,msgEntity.Mode
-            }); ;
+            });
         }
 
         private void endGuardTeacher()
@@ -720,18 +720,16 @@ namespace QGWinClass
         public void DragStart()
         {
             PointUtil.POINT p;
-            p = new PointUtil.POINT();
             PointUtil.GetCursorPos(out p);
-            px = Convert.ToInt32(p.X - this.Left);
-            py = Convert.ToInt32(p.Y - this.Top);
+            px = p.X - this.Left;
+            py = p.Y - this.Top;
         }
         public void Drag()
         {
             PointUtil.POINT p;
-            p = new PointUtil.POINT();
             PointUtil.GetCursorPos(out p);
-            Left = Convert.ToInt32(p.X - px);
-            Top = Convert.ToInt32(p.Y - py);
+            Left = p.X - px;
+            Top = p.Y - py;
         }
         public void DragEnd()
         {
@@ -840,7 +838,7 @@ namespace QGWinClass
                 {
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 MessageBox.Show("获取设备地址失败！");
             }
@@ -898,11 +896,11 @@ namespace QGWinClass
 
                 if (data.ContainsKey("zoomid"))
                 {
-                    zoomid = ((object)data.GetValue("zoomid")).ToString();
+                    zoomid = data.GetValue("zoomid").ToString();
                 }
                 if (data.ContainsKey("zoomactionurl"))
                 {
-                    zoomurl = ((object)data.GetValue("zoomactionurl")).ToString();
+                    zoomurl = data.GetValue("zoomactionurl").ToString();
                 }
                 getNewMqttMsgData(zoomid, zoomurl);
             },
@@ -995,7 +993,7 @@ namespace QGWinClass
                     break;
                 case 0:
                     spplayer.SoundLocation = "bgmfile/audio_game_guard_teacher_bg_music.wav";
-                    spplayer.PlayLooping(); ;
+                    spplayer.PlayLooping();
                     break;
                 case 1:
                     spplayer.SoundLocation = "bgmfile/audio_game_guard_teacher_success.wav";
@@ -1003,7 +1001,7 @@ namespace QGWinClass
                     break;
                 case 2:
                     spplayer.SoundLocation = "bgmfile/audio_game_guard_teacher_fail.wav";
-                    spplayer.Play(); ;
+                    spplayer.Play();
                     break;
                 default: break;
             }
@@ -1289,7 +1287,6 @@ namespace QGWinClass
                 LogUtil.Log(LogType.SUNVOTE_LOG, $"{SunVoteUtil.BaseType}===DatiqiCallbackFunction==={iBaseID},{KeyID}," + keySN + $", {iMode}, {Time}, {sInfo}");
                 if (SunVoteUtil.BaseType.Equals("200") && sInfo.Contains(","))
                 {
-                    String[] ss = sInfo.Split(',');
                     sInfo = sInfo.Substring(0, sInfo.LastIndexOf(","));
                 }
 
@@ -1606,7 +1603,7 @@ namespace QGWinClass
                     SubmitStuAnswer(keySN, sInfo);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
             }
         }
@@ -1693,8 +1690,7 @@ namespace QGWinClass
         }
         public string getWebPageName()
         {
-            object[] aa = new object[1];
-            return (string)(this.webBrowser1.Document.InvokeScript("getPageName", aa));
+            return (string)this.webBrowser1.Document.InvokeScript("getPageName", new object[1]);
         }
         #region zoom metting
         public void JoinZoomMetting(string myzoomid, String zoom_uri)
