@@ -32,16 +32,16 @@ namespace QGWinClass.http
                     webClient.Headers.Add("Cookie", "PHPSESSID=" + new CookieWorker().GetCookieString(url) + ";");
                     //App版本添加
                     webClient.Headers.Add("version", getAppVersion());
-                    String streamReader1 = webClient.DownloadString(url);
+                    String response = webClient.DownloadString(url);
                     Boolean hasSecret = url.StartsWith(QGRequestConstant.GETMQTT) || url.StartsWith(QGRequestConstant.GET_EMAIL);
-                    String logData = hasSecret ? "[内容已隐藏]" : streamReader1;
+                    String logData = hasSecret ? "[内容已隐藏]" : response;
                     Console.WriteLine("thisis data==" + logData);
                     LogUtil.Log(LogType.HTTP_LOG, ":===:" + logData);
-                    JObject dataJson = JsonConvert.DeserializeObject<JObject>(streamReader1);
+                    JObject dataJson = JsonConvert.DeserializeObject<JObject>(response);
                     if (dataJson.ContainsKey("code"))
                     {
-                        String code1 = dataJson.GetValue("code").ToString();
-                        if (code1.Equals("10000"))
+                        String code = dataJson.GetValue("code").ToString();
+                        if (code.Equals("10000"))
                         {
                             //成功返回数据
                             String dataStr;
@@ -72,12 +72,12 @@ namespace QGWinClass.http
                             if (form != null)
                             {
                                 form.Invoke(new Action(() => {
-                                    failureAction.Invoke(code1, dataJson.GetValue("desc").ToString());
+                                    failureAction.Invoke(code, dataJson.GetValue("desc").ToString());
                                 }));
                             }
                             else
                             {
-                                failureAction.Invoke(code1, dataJson.GetValue("desc").ToString());
+                                failureAction.Invoke(code, dataJson.GetValue("desc").ToString());
                             }
 
                         }

@@ -1491,12 +1491,12 @@ namespace QGWinClass
         {
             if (!runkejianid.Equals("0"))
             {
-                Hashtable postPataparam = new Hashtable();
-                postPataparam.Add("sn", keySN);
-                postPataparam.Add("tvclientcode", GetMacClientIdUtil.getClientId());
-                postPataparam.Add("kejianid", runkejianid);
-                postPataparam.Add("shijianid", runshijianid);
-                QGRequest.Student_Get_Hongbao<JObject>(this, postPataparam,
+                Hashtable postDataparam = new Hashtable();
+                postDataparam.Add("sn", keySN);
+                postDataparam.Add("tvclientcode", GetMacClientIdUtil.getClientId());
+                postDataparam.Add("kejianid", runkejianid);
+                postDataparam.Add("shijianid", runshijianid);
+                QGRequest.Student_Get_Hongbao<JObject>(this, postDataparam,
                     delegate (JObject result)
                     {
                         String ishongbao = "0";
