@@ -36,8 +36,6 @@ namespace QGWinClass.http
 
             string[] cookies = cookiestr.Split(';');
 
-            string[] cookieKeyValue = new string[cookies.Length];
-
             foreach (var item in cookies)
             {
                 if (item.Contains("vpsus"))

@@ -158,7 +158,6 @@ namespace QGWinClass.http
                 {
                     paramStr += String.Format("&{0}={1}", key, paramTable[key]);
                 }
-                paramStr = paramStr.Substring(0);
                 if (!String.IsNullOrEmpty(paramStr))
                 {
                     url = url + "?" + paramStr.Substring(1);

@@ -128,7 +128,7 @@ namespace QGWinClass.http
         }
         public static String getAppVersion()
         {
-            String[] versionArray = Assembly.GetExecutingAssembly().GetName().Version.ToString().Split(new char[] {Convert.ToChar(".")});
+            String[] versionArray = Assembly.GetExecutingAssembly().GetName().Version.ToString().Split('.');
             return versionArray[0]+"."+ versionArray[1] + "." + versionArray[2];
         }
 

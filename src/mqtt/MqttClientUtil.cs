@@ -111,7 +111,7 @@ namespace QGWinClass.mqtt
                 }
                 catch (Exception e)
                 {
-                    LogUtil.Log(LogType.MQTT_LOG, "=======连接MQTT 失败==" + e.Message.ToString());
+                    LogUtil.Log(LogType.MQTT_LOG, "=======连接MQTT 失败==" + e.Message);
                     return false;
                 }
             }
