@@ -69,16 +69,7 @@ namespace QGWinClass.http
                         else
                         {
                             //返回的数据不对
-                            if (form != null)
-                            {
-                                form.Invoke(new Action(() => {
-                                    failureAction.Invoke(code, dataJson.GetValue("desc").ToString());
-                                }));
-                            }
-                            else
-                            {
-                                failureAction.Invoke(code, dataJson.GetValue("desc").ToString());
-                            }
+                            invokeFailure(form, failureAction, code, dataJson.GetValue("desc").ToString());
 
                         }
 
@@ -86,16 +77,7 @@ namespace QGWinClass.http
                     else
                     {
                         //返回的数据不对
-                        if (form != null)
-                        {
-                            form.Invoke(new Action(() => {
-                                failureAction.Invoke("-10000", "接口请求错误！");
-                            }));
-                        }
-                        else
-                        {
-                            failureAction.Invoke("-10000", "接口请求错误！");
-                        }
+                        invokeFailure(form, failureAction, "-10000", "接口请求错误！");
 
                     }
                 }).ContinueWith(task =>
@@ -103,16 +85,7 @@ namespace QGWinClass.http
                     //后台请求或回调出错
                     String message = task.Exception.GetBaseException().Message;
                     LogUtil.Log(LogType.HTTP_LOG, message);
-                    if (form != null)
-                    {
-                        form.Invoke(new Action(() => {
-                            failureAction.Invoke("-10000", message);
-                        }));
-                    }
-                    else
-                    {
-                        failureAction.Invoke("-10000", message);
-                    }
+                    invokeFailure(form, failureAction, "-10000", message);
                 }, TaskContinuationOptions.OnlyOnFaulted);
 
                 
@@ -125,6 +98,20 @@ namespace QGWinClass.http
 
 
 
+        }
+        //在窗口线程上（有窗口时）调用失败回调
+        private static void invokeFailure(Form form, Action<String, String> failureAction, String code, String desc)
+        {
+            if (form != null)
+            {
+                form.Invoke(new Action(() => {
+                    failureAction.Invoke(code, desc);
+                }));
+            }
+            else
+            {
+                failureAction.Invoke(code, desc);
+            }
         }
         public static String getAppVersion()
         {
