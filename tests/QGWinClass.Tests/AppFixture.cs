@@ -137,9 +137,13 @@ namespace QGWinClass.Tests
 
         public static int Count(LogType type, String text)
         {
-            String log = Log(type);
+            return Count(Log(type), text);
+        }
+
+        private static int Count(String output, String text)
+        {
             int count = 0;
-            for (int at = log.IndexOf(text); at >= 0; at = log.IndexOf(text, at + 1))
+            for (int at = output.IndexOf(text); at >= 0; at = output.IndexOf(text, at + 1))
             {
                 count++;
             }
@@ -193,7 +197,7 @@ namespace QGWinClass.Tests
 
         private static int Following()
         {
-            return StandInOutput("server").Split(new String[] { "following shuangshitvmqtopic/" }, StringSplitOptions.None).Length;
+            return Count(StandInOutput("server"), "following shuangshitvmqtopic/");
         }
 
         // the school's server out of reach while the action runs: its addresses go through a proxy that nothing answers
